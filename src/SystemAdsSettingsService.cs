@@ -41,7 +41,7 @@ public class SystemAdsSettingsService
 					Debug.Log(Tag + " advertisingId " + advertisingId + " " +  trackingEnabled + " " + error);
                     _systemSettingsERROR = error;
 					IsWorking = false;
-					_paramSystemTrackingEnabled = trackingEnabled ? TrackingEnabledStatuses.Enabled: TrackingEnabledStatuses.Disabled;
+					_paramSystemTrackingEnabled = trackingEnabled ? TrackingEnabledStatuses.enabled: TrackingEnabledStatuses.disabled;
                 });
         }
         else

@@ -1,12 +1,19 @@
+using Selmezo.Main.App;
 using UnityEngine;
 using UnityEngine.UI;
 
 public class ToggleSound : MonoBehaviour
 {
 	public Toggle MyToggle;
+	public AudioSource MyAudioSource;
 
+	/// <summary>
+	/// Shows the saved setting, on unless it was saved off, and applies it.
+	/// </summary>
 	private void OnEnable()
 	{
+		MyToggle.isOn = PlayerPrefs.GetInt(MySource.SoundKey, 1) == 1;
+		MyAudioSource.mute = !MyToggle.isOn;
 	}
 
 	/// <summary>
@@ -14,5 +21,8 @@ public class ToggleSound : MonoBehaviour
 	/// </summary>
 	public void SwitchSound(bool newValue)
 	{
+		PlayerPrefs.SetInt(MySource.SoundKey, newValue ? 1 : 0);
+		PlayerPrefs.Save();
+		MyAudioSource.mute = !newValue;
 	}
 }

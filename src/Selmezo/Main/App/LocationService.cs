@@ -195,7 +195,7 @@ namespace Selmezo.Main.App
             // Report packet
             var locationError = _locationErrorNoError;
 
-            if (string.IsNullOrEmpty(exceptionMessage)) locationError += exceptionMessage;
+            if (!string.IsNullOrEmpty(exceptionMessage)) locationError = exceptionMessage;
             if (locationError == null) locationError = _locationErrorIsNull;
             else if (locationError == string.Empty) locationError = _locationErrorIsEmpty;
 

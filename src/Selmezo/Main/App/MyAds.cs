@@ -737,6 +737,7 @@ public class MyAds: MonoBehaviour
         {
             if (MyApp.IsActiveForce)
             {
+                adAdapter.ShowRewardedVideo();
             }
 
             callback?.Invoke();

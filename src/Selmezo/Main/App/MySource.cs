@@ -23,6 +23,9 @@ namespace Selmezo.Main.App
 		internal const string RatedKey = "Rated554";
 		internal const int RatedValue = 642;
 
+		internal const string SoundKey = "Sound";
+		internal const string MusicKey = "Music";
+
 		internal const string PolicyLink = "http://sample-studio.example/privacy_policy";
 		internal const AdPosition AdBannerPosition = AdPosition.Top;
 		internal static readonly AdSize AdBannerSize = AdSize.Banner;
