@@ -15,8 +15,7 @@ namespace GoogleMobileAds.Api
 
     public enum AdPosition
     {
-        Top,
-        Bottom
+        Top
     }
 
     public class AdSize
@@ -26,7 +25,6 @@ namespace GoogleMobileAds.Api
 
     public class AdFailedToLoadEventArgs : EventArgs
     {
-        public string Message;
     }
 
     public class Reward : EventArgs

@@ -96,7 +96,7 @@ namespace UnityEngine
         private readonly List<KeyValuePair<string, object[]>> _calls = new List<KeyValuePair<string, object[]>>();
         private readonly string _className;
 
-        public AndroidJavaObject(string className, params object[] args) => _className = className;
+        public AndroidJavaObject(string className) => _className = className;
 
         public void Call(string methodName, params object[] args)
         {
