@@ -88,6 +88,10 @@ namespace Example
                 EngineHost.Frame();
                 if (paced)
                     Thread.Sleep(1000 / Math.Max(Application.targetFrameRate, 1));
+                else
+                    // Unpaced, the clock goes on only once work off the main thread is done.
+                    while (EngineHost.IsWaiting)
+                        Thread.Sleep(1);
             }
         }
 

@@ -111,11 +111,11 @@ public class GameTests : IDisposable
     }
 
     [Theory]
-    [InlineData("Accept", true, "on", "")]
-    [InlineData("Decline", false, "off", "npa=1")]
-    public void InTheEuThePlayerIsAskedAndTheAnswerIsSaved(string answer, bool consent, string ads, string extras)
+    [InlineData("DE", "Accept", true, "on", "")]
+    [InlineData("GR", "Decline", false, "off", "npa=1")]
+    public void InTheEuThePlayerIsAskedAndTheAnswerIsSaved(string country, string answer, bool consent, string ads, string extras)
     {
-        File.WriteAllText(Table, "127.0.0.1 DE");
+        File.WriteAllText(Table, "127.0.0.1 " + country);
         Assert.Contains("Privacy: tappable", Play("wait 3", "screen"));
         Assert.Contains("GDPRWindow: open", Play("tap Privacy", "screen"));
         var output = Play("tap " + answer, "banner", "screen");
@@ -123,6 +123,30 @@ public class GameTests : IDisposable
         Assert.Contains("[ads] banner shown: YOUR_ADMOB_BANNER_ID " + extras + "\n", output);
         Assert.Contains($"GDPRWindow: closed\nPrivacyPanel: open\nSettingsPanel: open\nTrackingStatusNotice: Personalized ads are {ads}\n", output);
         Assert.Equal(consent ? MySource.TrackingValueEnabled : MySource.TrackingValueDisabled, PlayerPrefs.GetInt(MySource.TrackingKey));
+    }
+
+    [Fact]
+    public void AConsentRequestWhileTheAppIsInactiveGoesOnAndAsksAgainLater()
+    {
+        File.WriteAllText(Table, "127.0.0.1 DE");
+        PlayerPrefs.SetInt(MySource.CntInterst, 4);
+        Assert.Contains("callback", Play("wait 3", "close MyApp", "interstitial", "open MyApp"));
+        Assert.Contains("GDPRWindow: open", Play("interstitial", "screen"));
+    }
+
+    [Fact]
+    public void FramesGoOnWhileACountryServiceDoesNotAnswer()
+    {
+        var silent = new TcpListener(IPAddress.Loopback, 0);
+        silent.Start();
+        WebRequest.DefaultWebProxy = new WebProxy("http://" + silent.LocalEndpoint);
+        var input = new BlockingCollection<string> { "wait 3" };
+        input.CompleteAdding();
+        var watch = Stopwatch.StartNew();
+        _scene.Run(input, paced: true);
+        Assert.InRange(watch.Elapsed.TotalSeconds, 0, 10);
+        Assert.Contains("Connecting to location service", _output.ToString());
+        silent.Stop();
     }
 
     [Fact]

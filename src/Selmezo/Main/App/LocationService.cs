@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Net;
+using System.Threading.Tasks;
 using System.Xml.Linq;
 using JetBrains.Annotations;
 using UnityEngine;
@@ -19,8 +20,8 @@ namespace Selmezo.Main.App
         private static readonly string Tag = "{" + typeof(LocationService) + "}";
 
         /// <summary>
-        /// Two-letter codes compared exactly against Location. Both UK and GB are listed, along
-        /// with EL as written.
+        /// Two-letter codes compared exactly against Location. Both UK and GB are listed, and
+        /// both EL and GR for Greece.
         /// </summary>
         private readonly string[] _euСountries =
         {
@@ -30,7 +31,7 @@ namespace Selmezo.Main.App
             "IT", "CY", "LV", "LT", "LU",
             "HU", "MT", "NL", "AT", "PL",
             "PT", "RO", "SI", "SK", "FI",
-            "SE", "UK", "GB"
+            "SE", "UK", "GB", "GR"
         };
         private readonly string _locationErrorIsEmpty = "*ErrorCountryIsEmpty*";
         private readonly string _locationErrorIsNo2Chars = "*ErrorCountryNo2Chars*";
@@ -115,13 +116,16 @@ namespace Selmezo.Main.App
 
                 yield return new WaitForSeconds(sec);
 
-                var webClient = new WebClient();
+                using var webClient = new WebClient();
+                // The download runs off the main thread, so frames go on while the coroutine waits.
+                var download = Task.Run(() => webClient.DownloadStringTaskAsync(locationServiceUrl));
+                yield return new WaitUntil(() => download.IsCompleted);
 
                 var locationResponse = string.Empty;
                 exceptionMessage = string.Empty;
                 try
                 {
-                    locationResponse = webClient.DownloadString(locationServiceUrl);
+                    locationResponse = download.GetAwaiter().GetResult();
                     Debug.Log(Tag + " Raw location response: " + locationResponse);
                     switch (serviceNumber)
                     {

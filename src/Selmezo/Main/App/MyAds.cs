@@ -617,7 +617,14 @@ public class MyAds: MonoBehaviour
             if (IsUserAnswerUICanRecieve)
                 GDPRWindowSetActive(true);
             else
+            {
+                // Without the window nothing would answer, so the caller goes on and a later
+                // request asks again.
                 Debug.LogWarning(Tag + " cant receive UI answer now");
+                _isUserAnswerUIRecieving = false;
+                callback?.Invoke();
+                yield break;
+            }
         }
         else
         {
@@ -626,8 +633,7 @@ public class MyAds: MonoBehaviour
         }
 
         // The loop polls every frame until SetUserAnswerOnTracking clears
-        // _isUserAnswerUIRecieving. If the window was not opened because IsUserAnswerUICanRecieve
-        // was false, nothing else clears the flag and this loop keeps waiting.
+        // _isUserAnswerUIRecieving.
         while (_isUserAnswerUIRecieving)
         {
 

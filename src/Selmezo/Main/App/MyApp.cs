@@ -326,8 +326,8 @@ namespace Selmezo.Main.App
 					{
 						// The chooser makes the user pick the sharing app instead of using a
 						// default.
-						var jChooser = intentClass.CallStatic<AndroidJavaObject>("createChooser", intentObject, dialogTitle);
-						currentActivityObject.Call("startActivity", jChooser);
+						using (var jChooser = intentClass.CallStatic<AndroidJavaObject>("createChooser", intentObject, dialogTitle))
+							currentActivityObject.Call("startActivity", jChooser);
 					}
 					else
 					{
