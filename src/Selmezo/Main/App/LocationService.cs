@@ -23,7 +23,7 @@ namespace Selmezo.Main.App
         /// Two-letter codes compared exactly against Location. Both UK and GB are listed, and
         /// both EL and GR for Greece.
         /// </summary>
-        private readonly string[] _euСountries =
+        private readonly string[] _euCountries =
         {
             "LI", "NO", "IS", "CH", "BE",
             "BG", "CZ", "DK", "DE", "EE",
@@ -228,7 +228,7 @@ namespace Selmezo.Main.App
         public bool IsInEU()
         {
             var ret = false;
-            foreach (var country in _euСountries)
+            foreach (var country in _euCountries)
             {
                 if (string.Equals(_location, country))
                 {
