@@ -227,7 +227,7 @@ public class MyAds: MonoBehaviour
         {
             if (!_cntInterstitialLoaded)
             {
-                _cntInterstitial = PlayerPrefs.GetInt("cntInt423", 0);
+                _cntInterstitial = PlayerPrefs.GetInt(MySource.CntInterst, 0);
                 _cntInterstitialLoaded = true;
             }
 
@@ -241,7 +241,7 @@ public class MyAds: MonoBehaviour
             if (value != _cntInterstitial)
             {
                 _cntInterstitial = value;
-                PlayerPrefs.SetInt("cntInt423", _cntInterstitial);
+                PlayerPrefs.SetInt(MySource.CntInterst, _cntInterstitial);
                 PlayerPrefs.Save();
 
                 Debug.LogWarning(Tag + " _cntInterstitial SET= " + _cntInterstitial);
@@ -354,7 +354,7 @@ public class MyAds: MonoBehaviour
 
                 Debug.Log(Tag + " _isUserAnswerUIcanToGet = " + _isUserAnswerUIcanToGet);
                 Debug.Log("===\n NeedToShowAds = " + NeedToShowAds +
-                          " ||  IsRewardedVideoIntegrated = " + false +
+                          " ||  IsRewardedVideoIntegrated = " + MySource.IsRewardedVideoIntegrated +
                           "\n _isPreInitialized = " + _isPreInitialized +
                           "\n _isUserAnswerNeedToGet = " + _isUserAnswerNeedToGet +
                           "\n _paramUserAnswerTrackingEnabled = " + _paramUserAnswerTrackingEnabled +
@@ -556,13 +556,13 @@ public class MyAds: MonoBehaviour
     TrackingEnabledStatuses GetUserSavedAnswer()
     {
         var status = TrackingEnabledStatuses.unknown;
-        if (PlayerPrefs.HasKey("TrackingKey542534"))
+        if (PlayerPrefs.HasKey(MySource.TrackingKey))
         {
-            var enabledCode = PlayerPrefs.GetInt("TrackingKey542534", -1);
+            var enabledCode = PlayerPrefs.GetInt(MySource.TrackingKey, -1);
 
-            if (enabledCode == 372189)
+            if (enabledCode == MySource.TrackingValueDisabled)
                 status = TrackingEnabledStatuses.disabled;
-            else if (enabledCode == 574386)
+            else if (enabledCode == MySource.TrackingValueEnabled)
                 status = TrackingEnabledStatuses.enabled;
         }
         return status;
@@ -676,7 +676,7 @@ public class MyAds: MonoBehaviour
 
             // The saved answer uses two fixed codes that GetUserSavedAnswer maps back. Any other
             // stored value reads as unknown, so the player is asked again.
-            PlayerPrefs.SetInt("TrackingKey542534", enabled ? 574386 : 372189);
+            PlayerPrefs.SetInt(MySource.TrackingKey, enabled ? MySource.TrackingValueEnabled : MySource.TrackingValueDisabled);
             PlayerPrefs.Save();
         }
 
@@ -696,7 +696,7 @@ public class MyAds: MonoBehaviour
         // run the callback; from the fifth call on an ad is tried, for example count 5, 6 and
         // onward.
         CntInterstitial++;
-        if (CntInterstitial >= 5)
+        if (CntInterstitial >= MySource.CntInterstMinValue)
         {
             if (_isInitialized)
             {
