@@ -36,7 +36,7 @@ namespace Selmezo.Main.App
             _hasConsent = hasConsent;
 
             // Initialize the Google Mobile Ads SDK.
-            MobileAds.Initialize("YOUR_ADMOB_APP_ID");
+            MobileAds.Initialize(MySource.AdmobAppId);
 
             _myFlagRewardedAdsIsReady = false;
             _myFlagInterstitialAdsIsReady = false;
@@ -77,7 +77,7 @@ namespace Selmezo.Main.App
                 return;
 
             // Create a banner.
-            _bannerView = new BannerView(adUnitId, MySource.AdBannerSize, AdPosition.Top);
+            _bannerView = new BannerView(adUnitId, MySource.AdBannerSize, MySource.AdBannerPosition);
 
             // Load the banner with the request.
             AdRequest request = GetRequest();
