@@ -142,9 +142,8 @@ namespace Selmezo.Main.App
 
                         case 3:
                         {
-                            XElement country = null;
                             var xml = XDocument.Parse(locationResponse);
-                            country = xml.Element("result");
+                            var country = xml.Element("result");
                             // A missing result or country_code element throws
                             // NullReferenceException, which is caught and retried.
                             _location = country.Element("country_code").Value;
